@@ -70,8 +70,8 @@ namespace JalviRex.VelvaNex
             var panels = standardModule.StandardPanels
                 .Select(sp => (
                     position: sp.Key,
-                    anchor: standardPanels.Find(x => x.Label == sp.Value.label),
-                    rotation: sp.Value.rotation))
+                    anchor: standardPanels.Find(x => x.Label == sp.Value.Id),
+                    rotation: sp.Value.Rotation))
                 .ToList();
             // === Проверка количества панелей ===
             if (panels.Count() != 4)

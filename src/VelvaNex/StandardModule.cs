@@ -128,7 +128,7 @@ namespace JalviRex.VelvaNex
             if (string.IsNullOrWhiteSpace(text)) return false;
 
             // Разбиваем по символу '_'
-            var parts = text.Split('_', StringSplitOptions.RemoveEmptyEntries);
+            var parts = text.Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
 
             var dict = new Dictionary<PnlPosition, (string Id, ushort Rotation)>();
             ushort gapValue = 0;
@@ -156,7 +156,7 @@ namespace JalviRex.VelvaNex
                     // Это часть вида "BottomLeft:PANEL_ID-90" или "TopRight:XYZ-0"
                     // Нужно сначала пройти по полям до ':' => позиция
                     // Затем всё, что после, => ID + ushort
-                    var colonSplit = part.Split(':', 2);
+                    var colonSplit = part.Split(new[] { ':' }, 2);
                     if (colonSplit.Length != 2) return false;
 
                     // Проверяем позицию
@@ -165,7 +165,7 @@ namespace JalviRex.VelvaNex
 
                     // Теперь вторая часть, например "XXX-90"
                     // Разбиваем её на (ID-строка, ushort)
-                    var subParts = colonSplit[1].Split('-', 2);
+                    var subParts = colonSplit[1].Split(new[] { '-' }, 2);
                     if (subParts.Length != 2) return false;
 
                     string panelId = subParts[0];

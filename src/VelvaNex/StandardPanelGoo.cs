@@ -14,7 +14,7 @@ namespace JalviRex.VelvaNex
         /// still holds a default StandardPanel rather than null.
         /// </summary>
         public StandardPanelGoo()
-            : this(null)
+            : this((StandardPanel)null)
         { }
 
         public StandardPanelGoo(StandardPanel panel)

@@ -64,11 +64,12 @@ namespace JalviRex.VelvaNex.Components
             {
                 // rotSteps can be 360 for inputs of 315 or more, so Panel gets 360 rather than 0.
                 var panel = new Panel(
-                    globalPlane:       glob,
+                    plane:       glob,
                     standardPanel: sp,
                     position:       PnlPosition.BottomLeft,
-                    rotationAngleDeg: (ushort)rotSteps,
-                    label:            string.Empty);
+                    rotation: (ushort)rotSteps,
+                    moduleLabel:            string.Empty,
+                    topTrimPlane: null, bottomTrimPlane: null, bevelLeftAngle: 0, bevelRightAngle: 0);
 
                 DA.SetData(0, panel);
             }

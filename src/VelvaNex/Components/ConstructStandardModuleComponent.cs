@@ -101,7 +101,7 @@ namespace JalviRex.VelvaNex.Components
                 inputPanels.ToArray(),
                 types,
                 rotations,
-                gapWidth: (ushort)gap
+                gap: (ushort)gap
             );
 
             DA.SetData(0, module);

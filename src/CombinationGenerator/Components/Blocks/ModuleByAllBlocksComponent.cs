@@ -30,7 +30,7 @@ namespace JalviRex.CombinationGenerator.Components.Blocks
         {
             // Регистрируем компонент Param_ModuleEntry
             pManager.AddParameter(
-            	new JalviRex.CombinationGenerator.Components.Params.Param_ModuleEntry(), // создаем новый параметр
+            	new JalviRex.CombinationGenerator.Param_ModuleEntry(), // создаем новый параметр
                 "ModuleEntry", 
                 "M", 
                 "Список ModuleEntry (модуль + все варианты)", 

@@ -28,7 +28,7 @@ namespace JalviRex.CombinationGenerator.Components.Blocks
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
             // Регистрируем компонент Param_ModuleEntry
-            pManager.AddParameter(new JalviRex.CombinationGenerator.Components.Params.Param_ModuleEntry(), 
+            pManager.AddParameter(new JalviRex.CombinationGenerator.Param_ModuleEntry(), 
             	"ModuleEntry", "M", "Список ModuleEntry (модуль + все варианты)", GH_ParamAccess.list);
         }
         
