@@ -12,8 +12,8 @@ namespace JalviRex.Tests
     internal static class Host
     {
         /// <summary>
-        /// Sets input i to inputs[i] (a list for a sequence; null keeps the input's default) and
-        /// solves once.
+        /// Sets input i to inputs[i] (a sequence for several items; null keeps the input's default)
+        /// and solves once. A single array argument would stand for all inputs: pass a List.
         /// </summary>
         public static T Solve<T>(T component, params object[] inputs) where T : GH_Component
         {
