@@ -58,11 +58,11 @@ namespace JalviRex.VelvaNex.Components
             }
 
             // Округляем до ближайшего дискретного: +45 → Truncate
-            int rotSteps = ((rotDeg + 45) / 90) * 90;
+            int rotSteps = ((rotDeg + 45) / 90) * 90 % 360;
 
             try
             {
-                // rotSteps can be 360 for inputs of 315 or more, so Panel gets 360 rather than 0.
+                // Inputs of 315 or more round up to a full turn, which wraps to 0.
                 var panel = new Panel(
                     plane:       glob,
                     standardPanel: sp,
