@@ -32,7 +32,8 @@ namespace JalviRex.HexByPanelSize
             var verticalSegments = VerticalDivideBySize(boundary.Height, panelHeight, panelOffset);
 
             // Cumulative sums give each segment's start; for segments 700, 700, 700 the starts are
-            // 0, 700, 1400, 2100.
+            // 0, 700, 1400, 2100. Each start is moved back by panelOffset below, so the widened span
+            // lines up with the boundary's edges.
             var verticalStarts = MassAdd(verticalSegments);
             var horizontalStarts = MassAdd(horizontalSegments);
 
@@ -46,13 +47,13 @@ namespace JalviRex.HexByPanelSize
             // shared state.
             Parallel.For(0, rows, (i) =>
             {
-                double vStart = verticalStarts[i];
+                double vStart = verticalStarts[i] - panelOffset;
                 Interval vInterval = new Interval(vStart + panelOffset, (vStart - panelOffset) + verticalSegments[i]);
                 Panel[] rowArray = new Panel[cols]; //обрабатываем строку панелей
 
                 for (int j = 0; j < cols; j++)
                 {
-                    double hStart = horizontalStarts[j];
+                    double hStart = horizontalStarts[j] - panelOffset;
                     Interval hInterval = new Interval(hStart + panelOffset, (hStart - panelOffset) + horizontalSegments[j]);
 
                     // seg1 spans the whole boundary so ParamIntervals can relate panel coordinates
