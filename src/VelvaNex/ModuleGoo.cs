@@ -84,8 +84,8 @@ namespace JalviRex.VelvaNex
 
         public override bool Write(GH_IWriter writer)
         {
-            // The template is written only as its label, which Read parses back, so Label and this
-            // parser must stay in step.
+            // The template is written only as its label, which Read parses back with
+            // StandardModule.TryParse, so Label and that parser must stay in step.
             writer.SetString("StdModuleLabel", m_value.StandardModule.Label);
             writer.SetInt32("GridU", m_value.GridU);
             writer.SetInt32("GridV", m_value.GridV);
@@ -113,46 +113,14 @@ namespace JalviRex.VelvaNex
         {
             // Any malformed label returns false and leaves the current value untouched.
             string stdModuleLabel = reader.GetString("StdModuleLabel");
-            string[] parts = stdModuleLabel.Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
-            // Exactly four non-empty underscore-separated parts are required.
-            if (parts.Length != 4) return false;
+            if (!StandardModule.TryParse(stdModuleLabel, out var module)) return false;
 
-            var assignments = new Dictionary<PnlPosition, (string, ushort)>();
-            ushort size = 0;
+            // The panels are rebuilt from the standard panels that the label names.
+            var standardPanels = module.StandardPanels.Values
+                .Select(p => StandardPanel.TryParse(p.Id, out var panel) ? panel : null)
+                .Where(panel => panel != null)
+                .ToList();
 
-            foreach (string part in parts)
-            {
-                // A part starting with G or g carries the size; without one the size stays 0.
-                if (part.StartsWith("G", StringComparison.InvariantCultureIgnoreCase))
-                {
-                    if (!ushort.TryParse(part.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out size))
-                        return false;
-                    continue;
-                }
-
-                // формат A1:300-1000
-                var kv = part.Split(new[] { ':' }, 2);
-                // Other parts read position:type-height, split at the first '-'. For example,
-                // "A1:300-1000" gives position A1, type "300" and height 1000.
-                if (kv.Length != 2) return false;
-
-                if (!Enum.TryParse(kv[0], true, out PnlPosition pos)) return false;
-
-                var sizeParts = kv[1].Split(new[] { '-' }, 2);
-                if (sizeParts.Length != 2) return false;
-
-                string typeLabel = sizeParts[0];
-                if (!ushort.TryParse(sizeParts[1],
-                                     NumberStyles.Integer,
-                                     CultureInfo.InvariantCulture,
-                                     out ushort edgeHeight))
-                    return false;
-
-                // A repeated position overwrites the earlier one.
-                assignments[pos] = (typeLabel, edgeHeight);
-            }            
-                var module = new StandardModule(assignments, size);
-                          
             //GridUVInfo
             int u = reader.GetInt32("GridU");
             int v = reader.GetInt32("GridV");
@@ -174,7 +142,7 @@ namespace JalviRex.VelvaNex
                 new Vector3d(x1, x2, x3),
                 new Vector3d(y1, y2, y3));
 
-            m_value = new Module(pl,module, u ,v,bevelL,bevelR);
+            m_value = new Module(pl, module, standardPanels, u, v, bevelL, bevelR);
             return true;
         }
         #endregion

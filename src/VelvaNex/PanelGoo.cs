@@ -163,14 +163,14 @@ namespace JalviRex.VelvaNex
 
             // --- TopTrimPlane ---
             writer.SetBoolean("HasTopTrim", m_value.TopTrimPlane.HasValue);
-            // Only each trim plane's origin is written. Read restores it as a plane parallel to
-            // world XY through that origin, so the orientation is not kept.
+            // Each trim plane is written as its origin and its X and Y axes.
             if (m_value.TopTrimPlane.HasValue)
             {
                 var pl = m_value.TopTrimPlane.Value.Origin;
                 writer.SetDouble("TopTrimOx", pl.X);
                 writer.SetDouble("TopTrimOy", pl.Y);
                 writer.SetDouble("TopTrimOz", pl.Z);
+                WriteAxes(writer, "TopTrim", m_value.TopTrimPlane.Value);
             }
 
             writer.SetBoolean("HasBottomTrim", m_value.BottomTrimPlane.HasValue);
@@ -180,6 +180,7 @@ namespace JalviRex.VelvaNex
                 writer.SetDouble("BotTrimOx", pl.X);
                 writer.SetDouble("BotTrimOy", pl.Y);
                 writer.SetDouble("BotTrimOz", pl.Z);
+                WriteAxes(writer, "BotTrim", m_value.BottomTrimPlane.Value);
             }
 
             writer.SetDouble("BevelL", m_value.BevelLeftAngle);
@@ -223,7 +224,7 @@ namespace JalviRex.VelvaNex
                 double ox = reader.GetDouble("TopTrimOx");
                 double oy = reader.GetDouble("TopTrimOy");
                 double oz = reader.GetDouble("TopTrimOz");
-                topTrim = new Plane(new Point3d(ox, oy, oz), Vector3d.XAxis, Vector3d.YAxis);
+                topTrim = ReadPlane(reader, "TopTrim", new Point3d(ox, oy, oz));
             }
 
             Plane? botTrim = null;
@@ -232,7 +233,7 @@ namespace JalviRex.VelvaNex
                 double ox = reader.GetDouble("BotTrimOx");
                 double oy = reader.GetDouble("BotTrimOy");
                 double oz = reader.GetDouble("BotTrimOz");
-                botTrim = new Plane(new Point3d(ox, oy, oz), Vector3d.XAxis, Vector3d.YAxis);
+                botTrim = ReadPlane(reader, "BotTrim", new Point3d(ox, oy, oz));
             }
 
             double bevelL = reader.GetDouble("BevelL");
@@ -271,6 +272,23 @@ namespace JalviRex.VelvaNex
             // The value is replaced only after every field has been read.
             m_value = p;
             return true;
+        }
+
+        private static void WriteAxes(GH_IO.Serialization.GH_IWriter writer, string prefix, Plane plane)
+        {
+            writer.SetDouble(prefix + "Xx", plane.XAxis.X);
+            writer.SetDouble(prefix + "Xy", plane.XAxis.Y);
+            writer.SetDouble(prefix + "Xz", plane.XAxis.Z);
+            writer.SetDouble(prefix + "Yx", plane.YAxis.X);
+            writer.SetDouble(prefix + "Yy", plane.YAxis.Y);
+            writer.SetDouble(prefix + "Yz", plane.YAxis.Z);
+        }
+
+        private static Plane ReadPlane(GH_IO.Serialization.GH_IReader reader, string prefix, Point3d origin)
+        {
+            return new Plane(origin,
+                new Vector3d(reader.GetDouble(prefix + "Xx"), reader.GetDouble(prefix + "Xy"), reader.GetDouble(prefix + "Xz")),
+                new Vector3d(reader.GetDouble(prefix + "Yx"), reader.GetDouble(prefix + "Yy"), reader.GetDouble(prefix + "Yz")));
         }
         #endregion
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace JalviRex.VelvaNex
 {
@@ -127,8 +128,9 @@ namespace JalviRex.VelvaNex
             module = null;
             if (string.IsNullOrWhiteSpace(text)) return false;
 
-            // Разбиваем по символу '_'
-            var parts = text.Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+            // Разбиваем по '_' перед позицией ("TopLeft:") или щелью ("G120"): '_' внутри
+            // метки панели ("PNL_500.10:10") частью не разделяет.
+            var parts = Regex.Split(text, @"_(?=[A-Za-z]+:|[Gg]\d+(?:_|$))").Where(p => p.Length > 0).ToArray();
 
             var dict = new Dictionary<PnlPosition, (string Id, ushort Rotation)>();
             ushort gapValue = 0;

@@ -18,12 +18,12 @@ namespace JalviRex.CombinationGenerator.Domain
         /// </summary>
         public System.Collections.Generic.Dictionary<string, int> Params { get; set; }
 
-        public ModuleOption(int index, System.Collections.Generic.Dictionary<string, int> pars)
+        public ModuleOption(int index, System.Collections.Generic.Dictionary<string, int> @params)
         {
             Index = index;
             // Null params become an empty dictionary, so Params is non-null after this
             // constructor.
-            Params = pars ?? new System.Collections.Generic.Dictionary<string, int>();
+            Params = @params ?? new System.Collections.Generic.Dictionary<string, int>();
         }
 
         public override string ToString()

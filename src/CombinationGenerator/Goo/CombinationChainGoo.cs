@@ -1,6 +1,8 @@
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;
 using JalviRex.CombinationGenerator.Domain;
+using System.Collections.Generic;
+using System.Text.Json;
 
 namespace JalviRex.CombinationGenerator.Goo
 {
@@ -53,17 +55,18 @@ namespace JalviRex.CombinationGenerator.Goo
         }
 
         /// <summary>
-        /// Only the display text is stored; Read restores nothing, so a loaded chain keeps whatever
-        /// value it had before.
+        /// The pairs are stored as JSON; Read rebuilds the chain, and so its connections, from them.
         /// </summary>
         public override bool Write(GH_IWriter writer)
         {
-            writer.SetString("chain", ToString());
+            writer.SetString("chain", JsonSerializer.Serialize(Value?.Pairs));
             return true;
         }
 
         public override bool Read(GH_IReader reader)
         {
+            var pairs = JsonSerializer.Deserialize<List<ModOptPair>>(reader.GetString("chain"));
+            Value = pairs == null ? null : new CombinationChain(pairs);
             return true;
         }
     }

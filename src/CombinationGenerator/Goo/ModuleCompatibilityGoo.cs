@@ -14,6 +14,9 @@ namespace JalviRex.CombinationGenerator.Goo
     {
         public List<CompatibilityEntry> Entries { get; set; } = new List<CompatibilityEntry>();
 
+        // Entry pairs are value tuples, whose Item1 and Item2 are fields.
+        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
+
         public ModuleCompatibilityGoo() { }
         /// <summary>
         /// The copy shares entry objects but not the list.
@@ -48,7 +51,7 @@ namespace JalviRex.CombinationGenerator.Goo
             {
                 try
                 {
-                    var list = JsonSerializer.Deserialize<List<CompatibilityEntry>>(s);
+                    var list = JsonSerializer.Deserialize<List<CompatibilityEntry>>(s, JsonOptions);
                     if (list != null)
                     {
                         Entries = list;
@@ -71,7 +74,7 @@ namespace JalviRex.CombinationGenerator.Goo
         {
             try
             {
-                var json = JsonSerializer.Serialize(Entries);
+                var json = JsonSerializer.Serialize(Entries, JsonOptions);
                 writer.SetString("compatJson", json);
             }
             catch (System.Exception ex)
@@ -91,7 +94,7 @@ namespace JalviRex.CombinationGenerator.Goo
             {
                 try
                 {
-                    Entries = JsonSerializer.Deserialize<List<CompatibilityEntry>>(json)
+                    Entries = JsonSerializer.Deserialize<List<CompatibilityEntry>>(json, JsonOptions)
                             ?? new List<CompatibilityEntry>();
                 }
                 catch

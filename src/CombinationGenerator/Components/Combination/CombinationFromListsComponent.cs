@@ -93,7 +93,7 @@ namespace JalviRex.CombinationGenerator.Components.Combination
                 }
                 // The option has only an index and empty params, so parameter totals for this
                 // combination are empty.
-                var opt = new ModuleOption(chosenOptionValue, pars: null);
+                var opt = new ModuleOption(chosenOptionValue, @params: null);
                 var pair = new ModOptPair(modulesList[i], opt);
                 pairs.Add(pair);
             }
