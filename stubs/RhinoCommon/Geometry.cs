@@ -179,6 +179,8 @@ namespace Rhino.Geometry
             this = new Plane(origin, x, y);
             return IsValid;
         }
+
+        public override string ToString() => $"Origin={Origin} XAxis={XAxis}, YAxis={YAxis}, ZAxis={ZAxis}";
     }
 
     /// <summary>
