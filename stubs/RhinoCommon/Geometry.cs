@@ -210,15 +210,6 @@ namespace Rhino.Geometry
             }
         }
 
-        public static Transform Translation(Vector3d motion)
-        {
-            var t = Identity;
-            t[0, 3] = motion.X;
-            t[1, 3] = motion.Y;
-            t[2, 3] = motion.Z;
-            return t;
-        }
-
         /// <summary>
         /// Maps each point's coordinates in plane0 onto the same coordinates in plane1.
         /// </summary>
@@ -385,14 +376,6 @@ namespace Rhino.Geometry
 
     public class Polyline : List<Point3d>
     {
-        public Polyline()
-        {
-        }
-
-        public Polyline(IEnumerable<Point3d> points) : base(points)
-        {
-        }
-
         /// <summary>
         /// Closed polygon (sideCount + 1 points) on the circle, starting on the plane's X axis and
         /// running counter-clockwise; null for a circle without size.
