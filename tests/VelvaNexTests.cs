@@ -128,6 +128,16 @@ namespace JalviRex.Tests
             Assert.Equal(-610, panels[0].Corners[0].X, 6);
             Assert.Equal(10, panels[1].Corners[4].X, 6);
             Assert.Equal("PNL_600.50:150_R0_BL45_BR0_@M3:7", panels[0].GetLabel());
+
+            // Turned 90, the top edge rises from 50 (corner 4) to 150 (corner 5) over 600: the sides
+            // leaning in by 45° meet it 60 and 900/7 in from the corners, at those heights.
+            var turned = BuildPanel(90);
+            turned.BevelLeftAngle = turned.BevelRightAngle = Math.PI / 4;
+            var corners = turned.Corners;
+            Assert.Equal(-300 + 60, corners[4].X, 6);
+            Assert.Equal(60, corners[4].Z, 6);
+            Assert.Equal(300 - 900 / 7.0, corners[5].X, 6);
+            Assert.Equal(900 / 7.0, corners[5].Z, 6);
         }
 
         [Fact]

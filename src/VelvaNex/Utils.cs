@@ -235,7 +235,7 @@ namespace JalviRex.VelvaNex
 
             double cos = Math.Cos(angleRadians);
             double sin = Math.Sin(angleRadians);
-            double denom = cos + ky * sin;
+            double denom = cos - ky * sin;
 
             double factor = 1.0 / denom;
 
