@@ -224,6 +224,12 @@ namespace JalviRex.Tests
             Assert.Equal(new Point3d(-610, -610, 0), all.Min);
             Assert.Equal(new Point3d(610, 610, 150), all.Max);
             Assert.Equal(new Point3d(-10, -10, 150), breps[0].GetBoundingBox(true).Max);
+
+            var mixed = new List<StandardPanel>(Panels) { new StandardPanel(500, 10, 10) };
+            Host.Solve(display, mixed, new StandardModule(mixed.ToArray(), new ushort[] { 0, 1, 2, 4 }, new ushort[] { 0, 0, 0, 0 }, 20));
+            Assert.Equal(new[] { "У всех StandardPanel должен быть одинаковый Size!" }, display.Errors());
+            Assert.Empty(display.Out(0));
+            Assert.Empty(display.Out(1));
         }
 
         [Fact]

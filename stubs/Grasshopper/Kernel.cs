@@ -131,7 +131,8 @@ namespace Grasshopper.Kernel
         /// <summary>
         /// One solution: inputs collect their data (from their sources, else what was set on them,
         /// else their defaults), outputs are cleared, and SolveInstance runs once, unless an input
-        /// that is not optional stays empty.
+        /// that is not optional stays empty. An exception thrown by SolveInstance becomes an Error
+        /// message with its text, as Grasshopper shows it on the component.
         /// </summary>
         public void ComputeData()
         {
@@ -146,7 +147,14 @@ namespace Grasshopper.Kernel
                     return;
                 }
             }
-            SolveInstance(new GH_DataAccess(this));
+            try
+            {
+                SolveInstance(new GH_DataAccess(this));
+            }
+            catch (Exception ex)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
+            }
         }
 
         public abstract class GH_ParamManager
