@@ -31,7 +31,7 @@ namespace JalviRex.Tests
         public void CombinationGeneratorOutputsExactlyTheClosedChainsTheCompatibilityAllows()
         {
             var modules = new[] { Module("A", 0, 1), Module("B", 0, 1), Module("C", 0) };
-            var compat = new[] { Compat("A", "B", (0, 0), (1, 1)), Compat("B", "C", (0, 0), (1, 0)), Compat("C", "A", (0, 0), (0, 1)) };
+            var compat = new[] { Compat("A", "B", (0, 0), (1, 1)), Compat("B", "C", (0, 0), (1, 0)), Compat("c", "a", (0, 0), (0, 1)) };
 
             var generator = Host.Solve(new CombinationGeneratorComponent(), modules, compat);
 
@@ -65,8 +65,16 @@ namespace JalviRex.Tests
             var modules = new[] { Module("A", 0, 1), Module("B", 0), Module("C", 0) };
             var compat = new[] { Compat("A", "B", (0, 0), (1, 0)), Compat("B", "C", (0, 0)), Compat("C", "A", (0, 0), (0, 1)) };
 
+            Assert.Equal(new[] { "A0 B0 C0", "A1 B0 C0" }, Host.Solve(new CombinationGenerator2Component(), modules, compat).Out<Combination>(0).Select(Text));
+
             var generator = Host.Solve(new CombinationGenerator2Component(), modules, compat, new[] { "a:1 -> B" });
             Assert.Equal(new[] { "A0 B0 C0", "A1 C0" }, generator.Out<Combination>(0).Select(Text));
+
+            // D1 drops B after it was picked, which leaves A and C side by side, and they don't fit.
+            var four = new[] { Module("A", 0), Module("B", 0), Module("C", 0), Module("D", 0, 1) };
+            var chain = new[] { Compat("A", "B", (0, 0)), Compat("B", "C", (0, 0)), Compat("C", "D", (0, 0), (0, 1)), Compat("D", "A", (0, 0), (1, 0)) };
+            Host.Solve(generator, four, chain, new[] { "D:1 -> B" });
+            Assert.Equal(new[] { "A0 B0 C0 D0" }, generator.Out<Combination>(0).Select(Text));
 
             Host.Solve(generator, modules, compat, new[] { "A:1 B" });
             Assert.Equal(new[] { "Неправильный формат правила: 'A:1 B'." }, generator.Errors());
@@ -94,7 +102,7 @@ namespace JalviRex.Tests
             product.ComputeData();
             Assert.Equal(new[] { "A0 B0 C2", "A1 B0 C2" }, product.Out<Combination>(0).Select(Text));
 
-            groups.Append(Combo(("C", 1, 0)), new GH_Path(2));
+            groups.Append(Combo(("c", 1, 0)), new GH_Path(2));
             product.ComputeData();
             Assert.Equal(new[] { "Модули C встречаются в группах #2 и #3." }, product.Errors());
         }

@@ -92,6 +92,9 @@ namespace JalviRex.Tests
             var compatibility = (ModuleCompatibilityGoo)Cast(new Param_ModuleCompatibility(),
                 "[{\"module1\": \"A\", \"module2\": \"B\", \"pairs\": [{\"Item1\": {\"Index\": 0}, \"Item2\": {\"Index\": 1}}]}]");
             Assert.Equal((0, 1), (compatibility.Entries[0].Pairs[0].A.Index, compatibility.Entries[0].Pairs[0].B.Index));
+            var entries = new List<CompatibilityEntry>();
+            Assert.True(compatibility.CastTo(ref entries));
+            Assert.Same(compatibility.Entries, entries);
 
             var module = (StandardModuleGoo)Cast(new StandardModuleParam(), Standard.Label);
             Assert.Equal(Standard.StandardPanels, module.Value.StandardPanels);

@@ -29,7 +29,7 @@ namespace JalviRex.Tests
             var reader = Host.Solve(new ModulePairReaderByFileComponent(), Url, KeyFile, true);
 
             Assert.Empty(reader.Errors());
-            Assert.Equal(new[] { "A-B:00 01", "B-C:92" }, Pairs(reader));
+            Assert.Equal(new[] { "A-B:00 01", "B-C:92", "C-A:" }, Pairs(reader));
         }
 
         [Fact]
@@ -38,7 +38,7 @@ namespace JalviRex.Tests
             var reader = Host.Solve(new ModulePairReaderByJsonStringComponent(), Url, File.ReadAllText(KeyFile), true);
 
             Assert.Empty(reader.Errors());
-            Assert.Equal(new[] { "A-B:00 01", "B-C:92" }, Pairs(reader));
+            Assert.Equal(new[] { "A-B:00 01", "B-C:92", "C-A:" }, Pairs(reader));
         }
 
         [Fact]

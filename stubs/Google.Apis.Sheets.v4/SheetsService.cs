@@ -13,7 +13,7 @@ using Google.Apis.Sheets.v4.Data;
 
 namespace Google.Apis.Sheets.v4
 {
-    public class SheetsService
+    public class SheetsService : IDisposable
     {
         public const string StoreVariable = "JALVIREX_SHEETS_STORE";
 
@@ -23,6 +23,13 @@ namespace Google.Apis.Sheets.v4
         }
 
         public SpreadsheetsResource Spreadsheets { get; }
+
+        /// <summary>
+        /// The store is read file by file, so there is no connection to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
 
         public static class Scope
         {
@@ -67,7 +74,8 @@ namespace Google.Apis.Sheets.v4
                 }
 
                 /// <summary>
-                /// The range is a sheet's title; its rows come back as text cells.
+                /// The range is a sheet's title; its rows come back as text cells, and a sheet with no
+                /// cells comes back without values.
                 /// </summary>
                 public ValueRange Execute()
                 {
@@ -75,7 +83,7 @@ namespace Google.Apis.Sheets.v4
                     if (sheets.Count == 0) throw new InvalidOperationException($"Unable to parse range: {range}");
                     return new ValueRange
                     {
-                        Values = sheets[0].Values.Select(row => (IList<object>)row.Cast<object>().ToList()).ToList()
+                        Values = sheets[0].Values.Count == 0 ? null : sheets[0].Values.Select(row => (IList<object>)row.Cast<object>().ToList()).ToList()
                     };
                 }
             }

@@ -16,9 +16,9 @@ namespace JalviRex.CombinationGenerator.Builders
         {
             var resultList = new List<Combination>();
 
-            // Keyed by ordered module-name pair; both directions are stored so lookups need no
-            // swap.
-            var variantMap = new Dictionary<(string, string), HashSet<(int, int)>>();
+            // Keyed by ordered module-name pair, ignoring case as the validator does; both
+            // directions are stored so lookups need no swap.
+            var variantMap = new Dictionary<(string, string), HashSet<(int, int)>>(DynamicCombinationBuilder.StringTupleComparer.Instance);
             foreach (var entry in entries)
             {
                 var key1 = (entry.Module1, entry.Module2);

@@ -12,7 +12,7 @@ namespace JalviRex.CombinationGenerator.Builders
     public static class DynamicCombinationBuilder
     {
         // Comparer for tuples of strings: case‐insensitive equality & hash.
-        private class StringTupleComparer : IEqualityComparer<(string, string)>
+        internal class StringTupleComparer : IEqualityComparer<(string, string)>
         {
             /// <summary>
             /// A single shared instance is enough because this comparer holds no state.
@@ -109,11 +109,12 @@ namespace JalviRex.CombinationGenerator.Builders
             //
             if (idx >= modules.Count)
             {
-                // Both the first and the last module must be part of the combination:
-                string firstName = modules[0].Name;
+                // Both the first and the last module must be part of the combination (an empty
+                // module list has neither, so it gives no row):
+                string firstName = modules.FirstOrDefault()?.Name;
                 // Both the first and last modules must appear in the row. If an exclusion removes
                 // either one, that branch produces nothing.
-                string lastName = modules[modules.Count - 1].Name;
+                string lastName = modules.LastOrDefault()?.Name;
 
                 bool existsFirst = combo.Any(p => p.ModuleName.Equals(firstName, StringComparison.OrdinalIgnoreCase));
                 bool existsLast = combo.Any(p => p.ModuleName.Equals(lastName, StringComparison.OrdinalIgnoreCase));
@@ -182,6 +183,15 @@ namespace JalviRex.CombinationGenerator.Builders
                         // (Because that option is invalid given our new pick.)
                         newCombo.RemoveAll(p => p.ModuleName.Equals(nm, StringComparison.OrdinalIgnoreCase));
                     }
+
+                    // Picks on both sides of a dropped one become neighbours, so every link left
+                    // in the row must still fit.
+                    bool linksFit = newCombo.Zip(newCombo.Skip(1), (p, q) =>
+                            compat.TryGetValue((p.ModuleName.ToLowerInvariant(), q.ModuleName.ToLowerInvariant()), out var linkSet)
+                            && linkSet.Contains((p.Option.Index, q.Option.Index)))
+                        .All(fits => fits);
+                    if (!linksFit)
+                        continue;
                 }
 
                 //   3c) Pairwise check: newCombo.Last() vs. (mod, opt).

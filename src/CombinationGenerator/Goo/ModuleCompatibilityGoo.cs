@@ -69,6 +69,15 @@ namespace JalviRex.CombinationGenerator.Goo
             }
             return false;
         }
+        public override bool CastTo<Q>(ref Q target)
+        {
+            if (typeof(Q).IsAssignableFrom(typeof(List<CompatibilityEntry>)))
+            {
+                target = (Q)(object)Entries;
+                return true;
+            }
+            return false;
+        }
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {

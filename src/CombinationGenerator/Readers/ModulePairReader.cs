@@ -15,7 +15,7 @@ namespace JalviRex.CombinationGenerator.Readers
             string spreadsheetUrl,
             string serviceAccountKeyPath)
         {
-            var sheetsService = CreateSheetsService(serviceAccountKeyPath);
+            using var sheetsService = CreateSheetsService(serviceAccountKeyPath);
             var spreadsheetId = ExtractId(spreadsheetUrl);
             var sheets = sheetsService.Spreadsheets.Get(spreadsheetId).Execute().Sheets;
             var result = new List<ModulePairData>();
@@ -29,8 +29,10 @@ namespace JalviRex.CombinationGenerator.Readers
 
                 var vr = sheetsService.Spreadsheets.Values.Get(
                             spreadsheetId, s.Properties.Title).Execute();
-                var all = vr.Values;
-                // The first row is the header; a sheet with no values at all fails here.
+                // A sheet with no cells comes back without values; it reads as an empty header, so
+                // its module pair has no fitting variants.
+                var all = vr.Values ?? new List<IList<object>> { new List<object>() };
+                // The first row is the header.
                 var header = all[0];
 
                 // шаблоны для «Module NN» (только латиница/цифры + пробел + цифры)

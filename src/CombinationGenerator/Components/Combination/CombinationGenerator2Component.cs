@@ -24,6 +24,7 @@ namespace JalviRex.CombinationGenerator.Components.Combination
             pManager.AddParameter(new Param_ModuleEntry(), "Modules", "M", "Список модулей с их вариантами.", GH_ParamAccess.list);
             pManager.AddParameter(new Param_CompatibilityEntry(), "Compatibility", "C", "Список CompatibilityEntry.", GH_ParamAccess.list);
             pManager.AddTextParameter("ExclusionRules", "R", "Правила исключения в формате 'Module:Option -> Excl1,Excl2,...'.", GH_ParamAccess.list);
+            pManager[2].Optional = true;
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)

@@ -106,7 +106,7 @@ namespace JalviRex.CombinationGenerator.Components.Combination
                 for (int j = i + 1; j < groupModuleSets.Count; j++)
                 {
                     var common = groupModuleSets[i]
-                                 .Intersect(groupModuleSets[j])
+                                 .Intersect(groupModuleSets[j], StringComparer.OrdinalIgnoreCase)
                                  .ToList();
                     if (common.Count > 0)
                     {

@@ -78,7 +78,7 @@ namespace JalviRex.CombinationGenerator.Components.Combination
                 toOptions.Add(vc.To.Option.Index);
 
                 // проверяем совместимость
-                if (ceLookup.TryGetValue((vc.From.ModuleName.ToLower(), vc.To.ModuleName.ToLower()), out var entry))
+                if (ceLookup.TryGetValue((vc.From.ModuleName.ToLowerInvariant(), vc.To.ModuleName.ToLowerInvariant()), out var entry))
                 {
                     // ищем совпадение пары вариантов
                     bool match = entry.Pairs.Any(p =>
