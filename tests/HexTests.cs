@@ -57,6 +57,12 @@ namespace JalviRex.Tests
             var sizes = hex.Out<Polyline>(1).Select(Radius).ToList();
             Assert.NotEmpty(sizes);
             Assert.All(sizes, s => Assert.Equal(sizes[0], s, 9));
+
+            // With no gap every hole opens its whole cell, and the panel mesh is the rest.
+            Host.Solve(hex, null, null, null, null, 0.0);
+            Assert.Empty(hex.Warnings());
+            Assert.All(hex.Out<Polyline>(1), h => Assert.Equal(20.0 / 3, Radius(h), 9));
+            Assert.Single(hex.Out<Mesh>(2));
         }
 
         [Fact]

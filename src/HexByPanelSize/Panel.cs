@@ -195,7 +195,8 @@ namespace JalviRex.HexByPanelSize
             // flattened here.
             Holes = holesGeom.SelectMany(h => h).Select(h => h.InnerGeo).ToList();
             var panelMesh = new Mesh();
-            panelMesh.Append(meshGeom);
+            // A fully open cell has no mesh of its own, so it leaves only its hole.
+            panelMesh.Append(meshGeom.Where(m => m != null));
             // Welds duplicate vertices where the quads and cell meshes share points, so the panel
             // mesh is joined before its normals are computed.
             panelMesh.Vertices.CombineIdentical(true, true);

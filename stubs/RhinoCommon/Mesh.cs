@@ -112,7 +112,6 @@ namespace Rhino.Geometry
 
         public void Append(Mesh other)
         {
-            if (other == null) return;
             bool keepNormals = Normals.Count == Vertices.Count && other.Normals.Count == other.Vertices.Count;
             int offset = Vertices.Count;
             Vertices.AddVertices(other.Vertices.Points);
