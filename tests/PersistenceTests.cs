@@ -51,6 +51,8 @@ namespace JalviRex.Tests
             Assert.Equal(Tilted.ZAxis.ToString(), readPanel.TopTrimPlane.Value.ZAxis.ToString());
             Assert.Null(readPanel.BottomTrimPlane);
             Assert.Equal(Rounded(panel.Corners), Rounded(readPanel.Corners));
+            // A wrapper with no panel template of its own saves, copies and labels itself as empty.
+            Assert.Equal("Null Panel", RoundTrip(new PanelGoo()).Duplicate().ToString());
 
             var module = new Module(Tilted, Standard, Panels.ToList(), 1, 2, 0.5, 0.25);
             var readModule = RoundTrip(new ModuleGoo(module)).Value;

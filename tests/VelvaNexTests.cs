@@ -297,5 +297,16 @@ namespace JalviRex.Tests
             Assert.Equal(new[] { "DrawMeshShaded", "DrawMeshWires" }, pipeline.Drawn.Select(d => d.Method));
             Assert.All(pipeline.Drawn, d => Assert.Equal(100, d.Geometry.GetBoundingBox(true).Max.Y, 6));
         }
+
+        [Fact]
+        public void SupportBaseMeshFacesOutward()
+        {
+            var support = new SupportBase { CenterPlane = Plane.WorldXY, Size = 100, Thickness = 10 };
+            Mesh mesh = null;
+
+            Assert.True(new SupportBaseGoo(support).CastTo(ref mesh));
+            Assert.All(Enumerable.Range(0, mesh.Vertices.Count), i =>
+                Assert.True(mesh.Normals[i] * (mesh.Vertices[i] - new Point3d(0, 0, -5)) > 0));
+        }
     }
 }

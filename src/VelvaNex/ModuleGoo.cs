@@ -151,8 +151,9 @@ namespace JalviRex.VelvaNex
         {
             get
             {
-                // Meshes are rebuilt on every call; a module with no panels gives an empty box.
-                IEnumerable<Mesh> m = m_value.Panels.Select(p =>p.CreateTrimmedMesh());  
+                // Meshes are rebuilt on every call and null meshes are skipped, as in the draw
+                // methods; a module with no panels gives an empty box.
+                IEnumerable<Mesh> m = m_value.Panels.Select(p =>p.CreateTrimmedMesh()).Where(mesh => mesh != null);
                 BoundingBox totalbox = BoundingBox.Empty;
                 foreach (Mesh mesh in m) totalbox.Union(mesh.GetBoundingBox(true));
                 return totalbox;

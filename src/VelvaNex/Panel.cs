@@ -111,6 +111,7 @@ namespace JalviRex.VelvaNex
         {
             get
             {
+                if (StandardPanel == null) return false;
                 if (Rotation % 90 != 0 || Rotation > 270) return false;
                 if (BevelLeftAngle < 0 || BevelLeftAngle > MaxBevelAngle) return false;
                 if (BevelRightAngle < 0 || BevelRightAngle > MaxBevelAngle) return false;
@@ -213,14 +214,14 @@ namespace JalviRex.VelvaNex
         }
 
         /// <summary>
-        /// Trim planes are structs and are copied by value; StandardPanel is duplicated so the copy
-        /// can be edited on its own.
+        /// Trim planes are structs and are copied by value; StandardPanel, when there is one, is
+        /// duplicated so the copy can be edited on its own.
         /// </summary>
         public Panel Duplicate()
         {
             return new Panel(
                 Plane,
-                StandardPanel.Duplicate(),
+                StandardPanel?.Duplicate(),
                 Position,
                 Rotation,
                 ModuleLabel,

@@ -150,11 +150,14 @@ namespace JalviRex.VelvaNex
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            // Standard panel properties
-            writer.SetInt32("Size", m_value.StandardPanel.Size);
-            // Size and edge heights are written as Int32; Read narrows them back to ushort.
-            writer.SetInt32("EdgeA", m_value.StandardPanel.EdgeHeightA);
-            writer.SetInt32("EdgeB", m_value.StandardPanel.EdgeHeightB);
+            // Standard panel properties; a panel without one writes none and reads back without one
+            if (m_value.StandardPanel != null)
+            {
+                writer.SetInt32("Size", m_value.StandardPanel.Size);
+                // Size and edge heights are written as Int32; Read narrows them back to ushort.
+                writer.SetInt32("EdgeA", m_value.StandardPanel.EdgeHeightA);
+                writer.SetInt32("EdgeB", m_value.StandardPanel.EdgeHeightB);
+            }
 
             // Panel instance properties
             writer.SetInt32("Position", (int)m_value.Position);
@@ -205,9 +208,10 @@ namespace JalviRex.VelvaNex
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            var sizeDef = new StandardPanel
+            int size = 0;
+            var sizeDef = !reader.TryGetInt32("Size", ref size) ? null : new StandardPanel
             {
-                Size = (ushort)reader.GetInt32("Size"),
+                Size = (ushort)size,
                 EdgeHeightA = (ushort)reader.GetInt32("EdgeA"),
                 EdgeHeightB = (ushort)reader.GetInt32("EdgeB")
             };

@@ -166,8 +166,8 @@ namespace JalviRex.VelvaNex
                         return false;
 
                     // Теперь вторая часть, например "XXX-90"
-                    // Разбиваем её на (ID-строка, ushort)
-                    var subParts = colonSplit[1].Split(new[] { '-' }, 2);
+                    // Разбиваем её по последнему '-' на (ID-строка, ushort)
+                    var subParts = Regex.Split(colonSplit[1], @"-(?=[^-]*$)");
                     if (subParts.Length != 2) return false;
 
                     string panelId = subParts[0];

@@ -61,13 +61,13 @@ namespace JalviRex.VelvaNex
             // Нижняя грань (инверсия порядка для корректных нормалей)
             mesh.Faces.AddFace(4, 7, 6, 5);
             // Боковая стенка 1
-            mesh.Faces.AddFace(0, 1, 5, 4);
+            mesh.Faces.AddFace(0, 4, 5, 1);
             // Боковая стенка 2
-            mesh.Faces.AddFace(1, 2, 6, 5);
+            mesh.Faces.AddFace(1, 5, 6, 2);
             // Боковая стенка 3
-            mesh.Faces.AddFace(2, 3, 7, 6);
+            mesh.Faces.AddFace(2, 6, 7, 3);
             // Боковая стенка 4
-            mesh.Faces.AddFace(3, 0, 4, 7);
+            mesh.Faces.AddFace(3, 7, 4, 0);
 
             // Трансформируем локальный блок в целевую плоскость
             mesh.Transform(

@@ -148,6 +148,7 @@ namespace GH_IO.Serialization
         bool GetBoolean(string itemName);
         string GetString(string itemName);
         bool TryGetString(string itemName, ref string value);
+        bool TryGetInt32(string itemName, ref int value);
     }
 
     /// <summary>
@@ -179,6 +180,13 @@ namespace GH_IO.Serialization
         {
             if (!(items.TryGetValue(itemName, out object item) && item is string text)) return false;
             value = text;
+            return true;
+        }
+
+        public bool TryGetInt32(string itemName, ref int value)
+        {
+            if (!(items.TryGetValue(itemName, out object item) && item is int number)) return false;
+            value = number;
             return true;
         }
 
