@@ -70,7 +70,7 @@ namespace JalviRex.VelvaNex
             var panels = standardModule.StandardPanels
                 .Select(sp => (
                     position: sp.Key,
-                    anchor: standardPanels.Find(x => x.Label == sp.Value.Id),
+                    standardPanel: standardPanels.Find(x => x.Label == sp.Value.Id),
                     rotation: sp.Value.Rotation))
                 .ToList();
             // === Проверка количества панелей ===
@@ -81,12 +81,12 @@ namespace JalviRex.VelvaNex
                 throw new Exception("Панелей в модуле должно быть 4!");
             }
             // === Проверяем одинаковость размеров панелей ===
-            var uniqueSizes = panels.Select(p => p.anchor.Size).Distinct().ToList();
+            var uniqueSizes = panels.Select(p => p.standardPanel.Size).Distinct().ToList();
             // A common size is required because one centre offset below is shared by all four
             // positions.
             if (uniqueSizes.Count != 1)
             {
-                // A label with no matching panel gives a null anchor, which fails in the Size
+                // A label with no matching panel gives a null standard panel, which fails in the Size
                 // lookup above before this check.
                 throw new Exception("У всех StandardPanel должен быть одинаковый Size!");
             }
@@ -110,7 +110,7 @@ namespace JalviRex.VelvaNex
             {
                 // Corners come out in panel-local coordinates, already rotated, before being moved
                 // onto the offset plane.
-                Point3d[] corners = Utils.BuildCorners(sPanel.anchor, sPanel.rotation);
+                Point3d[] corners = Utils.BuildCorners(sPanel.standardPanel, sPanel.rotation);
 
                 PnlPosition position = sPanel.position;
                 Plane sPanelPlane = plane;
@@ -118,10 +118,10 @@ namespace JalviRex.VelvaNex
                 // Origin is moved within the plane's own axes, so offsets follow the input plane's
                 // orientation, not world XY.
                 sPanelPlane.Origin = sPanelPlane.PointAt(dx, dy);
-                Point3d[] cornersLocal = Utils.TransformToGlobalPlane(corners, sPanelPlane);
+                Point3d[] cornersGlobal = Utils.TransformToGlobalPlane(corners, sPanelPlane);
 
-                Brep panelBrep = Utils.GetPanelBrep(cornersLocal);
-                Mesh panelMesh = Utils.GetPanelMesh(cornersLocal);
+                Brep panelBrep = Utils.GetPanelBrep(cornersGlobal);
+                Mesh panelMesh = Utils.GetPanelMesh(cornersGlobal);
 
                 brepsGlobal.Add(panelBrep);
                 meshesGlobal.Add(panelMesh);

@@ -137,7 +137,7 @@ namespace JalviRex.VelvaNex
             ushort panelSize = sizes[0];
             // Each panel centre lies half a panel plus half the gap from the module centre on each
             // axis. For example, Gap 20 and Size 980 give 500, so the centres sit at (±500, ±500).
-            double halfGapAndSize = ((double)standardModule.Gap + (double)panelSize) / 2;
+            double halfGapAndSize = ((double)standardModule.Gap + panelSize) / 2;
 
             Dictionary<PnlPosition, (double, double)> offsetDirections =
                 new()

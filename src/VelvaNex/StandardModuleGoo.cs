@@ -11,9 +11,9 @@ namespace JalviRex.VelvaNex
         /// <summary>
         /// A null argument becomes a new StandardModule, so Value is set after construction.
         /// </summary>
-        public StandardModuleGoo(StandardModule panel)
+        public StandardModuleGoo(StandardModule module)
         {
-            Value = panel ?? new StandardModule();
+            Value = module ?? new StandardModule();
         }
 
         public StandardModuleGoo(StandardModuleGoo other) :
@@ -66,20 +66,17 @@ namespace JalviRex.VelvaNex
         {
             if (typeof(Q) == typeof(string))
             {
-                object moduleLabel = Value?.Label ?? string.Empty;
-                target = (Q)moduleLabel;
+                target = (Q)(object)(Value?.Label ?? string.Empty);
                 return true;
             }
             if (typeof(Q) == typeof(GH_String))
             {
-                object strValue = new GH_String(Value?.Label ?? string.Empty);
-                target = (Q)strValue;
+                target = (Q)(object)new GH_String(Value?.Label ?? string.Empty);
                 return true;
             }
             else if (typeof(Q) == typeof(StandardModule))
             {
-                object m = Value;
-                target = (Q)m;
+                target = (Q)(object)Value;
                 return true;
             }
             // Unsupported targets return false without trying the base cast.

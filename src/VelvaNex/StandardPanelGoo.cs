@@ -140,9 +140,9 @@ namespace JalviRex.VelvaNex
         {
             // Sizes and heights are stored as Int32 and narrowed back to ushort in Read, so the
             // values written must fit in 0..65535 to read back unchanged.
-            writer.SetInt32("Size", (int)Value.Size);
-            writer.SetInt32("EdgeHeightA", (int)Value.EdgeHeightA);
-            writer.SetInt32("EdgeHeightB", (int)Value.EdgeHeightB);
+            writer.SetInt32("Size", Value.Size);
+            writer.SetInt32("EdgeHeightA", Value.EdgeHeightA);
+            writer.SetInt32("EdgeHeightB", Value.EdgeHeightB);
             return true;
         }
 

@@ -55,19 +55,19 @@ namespace JalviRex.VelvaNex
             // пробуем прочитать плоскости
             Plane topPlane = Plane.Unset;
             Plane bottomPlane = Plane.Unset;
-            Plane? topNull = null;
-            Plane? botNull = null;
+            Plane? topTrim = null;
+            Plane? bottomTrim = null;
 
             // An unconnected input leaves the nullable as null, which clears any earlier trim on
             // that side.
-            if (DA.GetData(1, ref topPlane)) topNull = topPlane;
-            if (DA.GetData(2, ref bottomPlane)) botNull = bottomPlane;
+            if (DA.GetData(1, ref topPlane)) topTrim = topPlane;
+            if (DA.GetData(2, ref bottomPlane)) bottomTrim = bottomPlane;
 
             // назначаем и пересчитываем обрезку
-            panel.TopTrimPlane = topNull;
+            panel.TopTrimPlane = topTrim;
             // Both trims are replaced every solve, so earlier trim planes on the panel never
             // survive.
-            panel.BottomTrimPlane = botNull;
+            panel.BottomTrimPlane = bottomTrim;
             // The mesh is built before the brep; the panel returned is the input instance itself,
             // with its trims changed in place.
             panel.CreateTrimmedMesh();

@@ -17,11 +17,10 @@ namespace JalviRex.VelvaNex
         /// </summary>
         public static Mesh GetPanelMesh(Point3d[] corners)
         {
-            Point3d[] p = corners;
             Mesh m = new Mesh();
-            for (int i = 0; i < p.Length; i++)
+            for (int i = 0; i < corners.Length; i++)
             {
-                m.Vertices.Add(p[i]);
+                m.Vertices.Add(corners[i]);
             }
             m.Faces.AddFace(0, 1, 5, 4);
             m.Faces.AddFace(1, 2, 6, 5);
@@ -104,9 +103,7 @@ namespace JalviRex.VelvaNex
             Brep[] joined = Brep.JoinBreps(breps, tol);
 
             // Only the first piece of the join is returned; faces that fail to join are dropped.
-            Brep res = (joined != null && joined.Length > 0) ? joined[0] : null; 
-
-            return res;
+            return (joined != null && joined.Length > 0) ? joined[0] : null;
         }
 
         public static Brep TrimBrepByPlane(Brep brep, Plane trimPlane, double tol, bool keepBackSide)
@@ -149,8 +146,7 @@ namespace JalviRex.VelvaNex
         }
         public static Point3d[] BuildCorners(double size, double edgeHeightA, double edgeHeightB, ushort rotation)
         {
-            double sizeSq = size;
-            double size2 = sizeSq / 2.0;
+            double halfSize = size / 2.0;
 
             // Any multiple of 90 passes; 360 and above wrap through the modulo below.
             if (rotation % 90 != 0) throw new InvalidOperationException($"Rotation must be 0,90,180 or 270. Current: {rotation}");
@@ -167,8 +163,8 @@ namespace JalviRex.VelvaNex
 
             // Corners run counterclockwise from (-s/2,-s/2) seen from +Z, centred on the origin;
             // size 600 gives ±300. Bottom z is always zero.
-            double[] x = { -size2, size2, size2, -size2 };
-            double[] y = { -size2, -size2, size2, size2 };
+            double[] x = { -halfSize, halfSize, halfSize, -halfSize };
+            double[] y = { -halfSize, -halfSize, halfSize, halfSize };
 
             Point3d[] corners = new Point3d[8];
             for (int i = 0; i < 4; i++)
@@ -184,13 +180,13 @@ namespace JalviRex.VelvaNex
         public static Point3d[] TransformToGlobalPlane(Point3d[] pts, Rhino.Geometry.Plane globalPlane)
         {
             Transform trans = Transform.PlaneToPlane(Plane.WorldXY, globalPlane);
-            var local2D = new Rhino.Geometry.Point3d[pts.Length];
+            var globalPoints = new Rhino.Geometry.Point3d[pts.Length];
             for (int i = 0; i < pts.Length; i++)
             {
-                local2D[i] = pts[i];
-                local2D[i].Transform(trans);
+                globalPoints[i] = pts[i];
+                globalPoints[i].Transform(trans);
             }
-            return local2D;
+            return globalPoints;
         }
         public static void ApplyBevels(ref Point3d[] pts, double bevelLeftAngle, double bevelRightAngle)
         {
