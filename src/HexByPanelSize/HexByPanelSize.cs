@@ -56,13 +56,13 @@ namespace JalviRex.HexByPanelSize
                     double hStart = horizontalStarts[j] - panelOffset;
                     Interval hInterval = new Interval(hStart + panelOffset, (hStart - panelOffset) + horizontalSegments[j]);
 
-                    // seg1 spans the whole boundary so ParamIntervals can relate panel coordinates
-                    // to the full area.
-                    var seg1 = new Rectangle3d(Plane.WorldXY, boundary.Width, boundary.Height);
-                    var seg2 = new Rectangle3d(Plane.WorldXY, hInterval, vInterval);
-                    ParamIntervals intervals = new ParamIntervals(seg1, seg2);
+                    // fullBoundary spans the whole boundary so ParamIntervals can relate panel
+                    // coordinates to the full area.
+                    var fullBoundary = new Rectangle3d(Plane.WorldXY, boundary.Width, boundary.Height);
+                    var panelBoundary = new Rectangle3d(Plane.WorldXY, hInterval, vInterval);
+                    ParamIntervals intervals = new ParamIntervals(fullBoundary, panelBoundary);
 
-                    Panel panel = new Panel(seg2, intervals, horizontalStep, minCut, offset, gapBetweenCells, image);
+                    Panel panel = new Panel(panelBoundary, intervals, horizontalStep, minCut, offset, gapBetweenCells, image);
                     // Panels are built in WorldXY and only then moved onto the boundary plane.
                     panel.Transform(transform);
                     rowArray[j] = panel;

@@ -116,8 +116,7 @@ namespace JalviRex.HexByPanelSize
 
         public static Polyline HexesGridRectangle(Plane plane, double circumradius)
         {
-            Polyline result = Polyline.CreateInscribedPolygon(new Circle(plane, circumradius), 6);
-            return result;
+            return Polyline.CreateInscribedPolygon(new Circle(plane, circumradius), 6);
         }
 
         /// <summary>
@@ -186,13 +185,13 @@ namespace JalviRex.HexByPanelSize
             double workHeight = rectangle.Height - yOffsetValue * 2;
 
             // Расчёт количества горизонтальных и вертикальных рядов
-            double horisontRowCount = (Math.Floor(workWidth / hStep)) + 1;
+            double horizontalRowCount = (Math.Floor(workWidth / hStep)) + 1;
             double verticalRowCount = (Math.Floor(workHeight / vStep)) + 1;
 
             Plane plane = rectangle.Plane;
 
             // Расчёт отступа для центрирования решётки
-            double xCenter = (rectangle.Width - xOffset * 2 - hStep * (horisontRowCount - 1)) / 2;
+            double xCenter = (rectangle.Width - xOffset * 2 - hStep * (horizontalRowCount - 1)) / 2;
             double yCenter = (rectangle.Height - radius * 2 - vStep * (verticalRowCount - 1)) / 2;
 
             // Начальная точка для генерации
@@ -201,10 +200,10 @@ namespace JalviRex.HexByPanelSize
 
             // These spans are the normalization base for parameters; with a single row or column
             // they are 0 and the division gives NaN or infinity.
-            double workWidthValue = hStep * (horisontRowCount - 1);
+            double workWidthValue = hStep * (horizontalRowCount - 1);
             double workHeightValue = vStep * (verticalRowCount - 1);
 
-            List<Plane> points = new List<Plane>();
+            List<Plane> planes = new List<Plane>();
             List<Point3d> parameters = new List<Point3d>();
 
             for (int v = 0; v < verticalRowCount; v++)
@@ -212,7 +211,7 @@ namespace JalviRex.HexByPanelSize
                 // Even rows keep even columns and odd rows keep odd columns, giving the staggered
                 // hexagonal pattern.
                 if (v % 2 == 0)
-                    for (int u = 0; u < horisontRowCount; u++)
+                    for (int u = 0; u < horizontalRowCount; u++)
                     {
                         Point3d pt = startPlane.PointAt(u * hStep, v * vStep);
                         Point3d para = new Point3d((u * hStep) / workWidthValue, (v * vStep) / workHeightValue, 0);
@@ -221,12 +220,12 @@ namespace JalviRex.HexByPanelSize
 
                         if (u % 2 == 0)
                         {
-                            points.Add(pl);
+                            planes.Add(pl);
                             parameters.Add(para);
                         }
                     }
                 else
-                    for (int u = 0; u < horisontRowCount; u++)
+                    for (int u = 0; u < horizontalRowCount; u++)
                     {
                         Point3d pt = startPlane.PointAt(u * hStep, v * vStep);
                         Point3d para = new Point3d((u * hStep) / workWidthValue, (v * vStep) / workHeightValue, 0);
@@ -234,13 +233,13 @@ namespace JalviRex.HexByPanelSize
 
                         if (u % 2 != 0)
                         {
-                            points.Add(pl);
+                            planes.Add(pl);
                             parameters.Add(para);
                         }
                     }
             }
 
-            return points;
+            return planes;
         }
 
         protected override Bitmap Icon => Properties.Resources.avocado;

@@ -44,10 +44,10 @@ namespace JalviRex.HexByPanelSize
             var extraWidth = boundary.Width - cellOutsideRadius * 2 - hStep * (wCells - 1);
             var extraHeight = boundary.Height - cellHeight * 2 - cellHeight * (hCells - 1);
 
-            var wOffest = extraWidth / 2;
+            var wOffset = extraWidth / 2;
             var hOffset = extraHeight / 2;
 
-            var width0 = cellOutsideRadius + wOffest;
+            var width0 = cellOutsideRadius + wOffset;
             var height0 = cellHeight + hOffset;
 
             var meshGeom = new List<Mesh>();
@@ -68,78 +68,78 @@ namespace JalviRex.HexByPanelSize
                         // passed to Hole.
                         var normPoint = new Point2d(pointPt.X / boundary.Width, pointPt.Y / boundary.Height);
 
-                        var cels = new Hole(boundary, normPoint, intervals, minCut, hStep, gapBetweenCells, image);
+                        var cell = new Hole(boundary, normPoint, intervals, minCut, hStep, gapBetweenCells, image);
 
 
-                        holes.Add(cels);
+                        holes.Add(cell);
                         if (j == 0)
                         {
                             // The first column of an even row touches the left edge, so quads
                             // close the gap between hex vertices 4-3-2 and X.T0.
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[4], cels.OuterGeo[3], boundary.X.T0));
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[3], cels.OuterGeo[2], boundary.X.T0));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[4], cell.OuterGeo[3], boundary.X.T0));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[3], cell.OuterGeo[2], boundary.X.T0));
                         }
-                        meshGeom.Add(cels.Mesh);
+                        meshGeom.Add(cell.Mesh);
                         // The right edge quads are added only when the last column index is even,
                         // that is when it falls in this row parity.
                         if (j == wCells - 1)
                         {
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[0], cels.OuterGeo[5], boundary.X.T1));
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[1], cels.OuterGeo[0], boundary.X.T1));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[0], cell.OuterGeo[5], boundary.X.T1));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[1], cell.OuterGeo[0], boundary.X.T1));
                         }
 
                         if (j== 0 && i == 0)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[5], cels.OuterGeo[4], boundary.Y.T0));
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[0], cels.OuterGeo[5], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[5], cell.OuterGeo[4], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[0], cell.OuterGeo[5], boundary.Y.T0));
                         }
                         if(j != 0 && j != wCells - 1 && i == 0)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[4], cels.OuterGeo[3], boundary.Y.T0));
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[5], cels.OuterGeo[4], boundary.Y.T0));
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[0], cels.OuterGeo[5], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[4], cell.OuterGeo[3], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[5], cell.OuterGeo[4], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[0], cell.OuterGeo[5], boundary.Y.T0));
                         }
                         if(j == wCells - 1 && i == 0)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[4], cels.OuterGeo[3], boundary.Y.T0));
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[5], cels.OuterGeo[4], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[4], cell.OuterGeo[3], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[5], cell.OuterGeo[4], boundary.Y.T0));
                         }
 
                         // The top edge is reached by the last two rows, since the stagger leaves a
                         // gap above the row below the last.
                         if (i == hCells-1 || i == hCells - 2)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[2], cels.OuterGeo[1], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[2], cell.OuterGeo[1], boundary.Y.T1));
                         }
                         if(j != 0 && i == hCells - 1)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[3], cels.OuterGeo[2], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[3], cell.OuterGeo[2], boundary.Y.T1));
                         }
                         if(j != wCells - 1 && i == hCells -1)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[1], cels.OuterGeo[0], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[1], cell.OuterGeo[0], boundary.Y.T1));
                         }
 
                         // Corner patches fill the rectangle left between the outer hex vertices
                         // and each panel corner.
                         if(j == 0 && i == 0)
                         {
-                            meshGeom.Add(GetCorner(new Point3d(boundary.X.T0, boundary.Y.T0, 0), cels.OuterGeo[4]));
+                            meshGeom.Add(GetCorner(new Point3d(boundary.X.T0, boundary.Y.T0, 0), cell.OuterGeo[4]));
                         }
 
                         if (j == 0 && (i == hCells - 1 || i == hCells - 2))
                         {
-                            meshGeom.Add(GetCorner(new Point3d(boundary.X.T0, cels.OuterGeo[2].Y, 0), new Point3d(cels.OuterGeo[2].X, boundary.Y.T1, 0)));
+                            meshGeom.Add(GetCorner(new Point3d(boundary.X.T0, cell.OuterGeo[2].Y, 0), new Point3d(cell.OuterGeo[2].X, boundary.Y.T1, 0)));
                         }
 
                         if(i == 0 && j == wCells - 1)
                         {
-                            meshGeom.Add(GetCorner(new Point3d(cels.OuterGeo[5].X, boundary.Y.T0,0), new Point3d(boundary.X.T1, cels.OuterGeo[5].Y, 0)));
+                            meshGeom.Add(GetCorner(new Point3d(cell.OuterGeo[5].X, boundary.Y.T0,0), new Point3d(boundary.X.T1, cell.OuterGeo[5].Y, 0)));
                         }
 
                         if (j == wCells -1 && (i == hCells - 1 || i == hCells - 2))
                         {
-                            meshGeom.Add(GetCorner(cels.OuterGeo[1], new Point3d(boundary.X.T1, boundary.Y.T1, 0)));
+                            meshGeom.Add(GetCorner(cell.OuterGeo[1], new Point3d(boundary.X.T1, boundary.Y.T1, 0)));
                         }
                     }
                 }
@@ -151,40 +151,40 @@ namespace JalviRex.HexByPanelSize
                     {
                         var pointPt = new Point2d(j * hStep + width0, i * cellHeight + height0);
                         var normPoint = new Point2d(pointPt.X / boundary.Width, pointPt.Y / boundary.Height);
-                        var cels = new Hole(boundary, normPoint, intervals, minCut, hStep, gapBetweenCells, image);
-                        holes.Add(cels);
-                        meshGeom.Add(cels.Mesh);
+                        var cell = new Hole(boundary, normPoint, intervals, minCut, hStep, gapBetweenCells, image);
+                        holes.Add(cell);
+                        meshGeom.Add(cell.Mesh);
                         if (j == wCells - 1)
                         {
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[0], cels.OuterGeo[5], boundary.X.T1));
-                            meshGeom.Add(GetXaxisMesh(cels.OuterGeo[1], cels.OuterGeo[0], boundary.X.T1));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[0], cell.OuterGeo[5], boundary.X.T1));
+                            meshGeom.Add(GetXaxisMesh(cell.OuterGeo[1], cell.OuterGeo[0], boundary.X.T1));
                         }
                         // Row 1 still reaches the bottom edge between the even row 0 cells.
                         if(i == 1)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[5], cels.OuterGeo[4], boundary.Y.T0));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[5], cell.OuterGeo[4], boundary.Y.T0));
                         }
                         if(i == hCells - 1)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[3], cels.OuterGeo[2], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[3], cell.OuterGeo[2], boundary.Y.T1));
                         }
 
                         if (i == hCells - 1 || i == hCells - 2)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[2], cels.OuterGeo[1], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[2], cell.OuterGeo[1], boundary.Y.T1));
                         }
                         if (i == hCells - 1 && j != wCells - 1)
                         {
-                            meshGeom.Add(GetYaxisMesh(cels.OuterGeo[1], cels.OuterGeo[0], boundary.Y.T1));
+                            meshGeom.Add(GetYaxisMesh(cell.OuterGeo[1], cell.OuterGeo[0], boundary.Y.T1));
                         }
                         if (i == 1 && j == wCells - 1)
                         {
-                            meshGeom.Add(GetCorner(new Point3d(cels.OuterGeo[5].X, boundary.Y.T0, 0), new Point3d(boundary.X.T1, cels.OuterGeo[5].Y, 0)));
+                            meshGeom.Add(GetCorner(new Point3d(cell.OuterGeo[5].X, boundary.Y.T0, 0), new Point3d(boundary.X.T1, cell.OuterGeo[5].Y, 0)));
                         }
 
                         if (j == wCells -1 && (i == hCells - 1 || i == hCells - 2))
                         {
-                            meshGeom.Add(GetCorner(cels.OuterGeo[1], new Point3d(boundary.X.T1, boundary.Y.T1, 0)));
+                            meshGeom.Add(GetCorner(cell.OuterGeo[1], new Point3d(boundary.X.T1, boundary.Y.T1, 0)));
                         }
                     }
                 }
