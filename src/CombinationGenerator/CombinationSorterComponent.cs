@@ -85,8 +85,8 @@ namespace JalviRex.CombinationGenerator
             var scored = CombinationScorer.ScoreAndSort(combos, targetSpecs);
             // Both outputs come from the same sorted sequence, so scores stay index-aligned with
             // combinations.
-            DA.SetDataList(0, scored.Select(x => x.Item1));
-            DA.SetDataList(1, scored.Select(x => x.Item2));
+            DA.SetDataList(0, scored.Select(x => x.Combo));
+            DA.SetDataList(1, scored.Select(x => x.Penalty));
         }
     }
 }

@@ -98,17 +98,14 @@ namespace JalviRex.CombinationGenerator.Goo
         {
             if (typeof(Q).IsAssignableFrom(typeof(Combination)))
             {
-                object c = Value;
-                target = (Q)c;
+                target = (Q)(object)Value;
                 return true;
             }
 
             // Text output is the JSON of the pairs, the same form CastFrom accepts.
             if (typeof(Q).IsAssignableFrom(typeof(string)))
             {
-                var json = JsonSerializer.Serialize(Value.Pairs);
-                object s = json;
-                target = (Q)s;
+                target = (Q)(object)JsonSerializer.Serialize(Value.Pairs);
                 return true;
             }
 

@@ -52,10 +52,10 @@ namespace JalviRex.CombinationGenerator.Goo
         public override string ToString()
         {
             if (!IsValid) return "Invalid CompatibilityEntry";
-            var kvp = Value.Module1 + ":" + Value.Module2;
+            var modules = Value.Module1 + ":" + Value.Module2;
             // Shows each pair as its two option indices, for example (0:2)(1:3).
             var pairs = string.Concat(Value.Pairs.Select(p => $"({p.Item1.Index}:{p.Item2.Index})"));
-            return $"CMB {kvp} {pairs}";
+            return $"CMB {modules} {pairs}";
         }
 
         public override bool CastFrom(object source)

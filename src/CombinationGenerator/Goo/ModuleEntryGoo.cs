@@ -141,15 +141,13 @@ namespace JalviRex.CombinationGenerator.Goo
             // Q of ModuleEntry or object receives the wrapped instance itself, not a copy.
             if (typeof(Q).IsAssignableFrom(typeof(ModuleEntry)))
             {
-                object boxed = Value;
-                target = (Q)boxed;
+                target = (Q)(object)Value;
                 return true;
             }
             // String targets get the JSON form, the same format CastFrom and Read accept.
             if (typeof(Q).IsAssignableFrom(typeof(string)))
             {
-                object json = JsonSerializer.Serialize(Value);
-                target = (Q)json;
+                target = (Q)(object)JsonSerializer.Serialize(Value);
                 return true;
             }
             return false;

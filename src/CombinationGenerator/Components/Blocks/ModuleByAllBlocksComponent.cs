@@ -99,9 +99,9 @@ namespace JalviRex.CombinationGenerator.Components.Blocks
                     {
                         // Values are read as strings, so JSON numbers (not quoted) throw
                         // JsonException and drop every parameter of this block.
-                        var raw2 = JsonSerializer.Deserialize<Dictionary<string, string>>(jsonText) 
+                        var rawParams = JsonSerializer.Deserialize<Dictionary<string, string>>(jsonText) 
                                    ?? new Dictionary<string, string>();
-                        foreach (var kv in raw2)
+                        foreach (var kv in rawParams)
                         {
                             // Empty values are skipped without a warning; non-integer values warn
                             // and are left out.

@@ -89,9 +89,9 @@ namespace JalviRex.CombinationGenerator.Components.Blocks
                     {
                         // Values must be JSON strings; a bare number makes deserialization throw
                         // and the block keeps no parameters.
-                        var raw2 = JsonSerializer.Deserialize<Dictionary<string, string>>(jsonText) 
+                        var rawParams = JsonSerializer.Deserialize<Dictionary<string, string>>(jsonText) 
                                    ?? new Dictionary<string, string>();
-                        foreach (var kv in raw2)
+                        foreach (var kv in rawParams)
                         {
                             // Empty values are skipped silently; unparsable ones produce a
                             // warning.

@@ -68,15 +68,15 @@ namespace JalviRex.CombinationGenerator.Components.Combination
                 var lst = parts[1].Trim();
                 // Only the first two pieces are used, so in "Mod:3:x" the trailing ":x" is
                 // ignored.
-                var kv = key.Split(':');
-                if (!int.TryParse(kv[1].Trim(), out int option))
+                var keyParts = key.Split(':');
+                if (!int.TryParse(keyParts[1].Trim(), out int option))
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Невалидный вариант в правиле: '{raw}'.");
                     return;
                 }
                 // Module names are lower-cased so that rule keys match module names regardless of
                 // case.
-                var modKey = kv[0].Trim().ToLowerInvariant();
+                var modKey = keyParts[0].Trim().ToLowerInvariant();
                 var excList = lst.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                                  .Select(x => x.Trim().ToLowerInvariant())
                                  .ToList();

@@ -49,16 +49,16 @@ namespace JalviRex.CombinationGenerator.Components.Combination
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // 1) Получаем из входных данных один объект Combination
-            CombinationGoo chainGoo = null;
+            CombinationGoo combinationGoo = null;
             // A missing input and a goo with a null value are both rejected.
-            if (!DA.GetData(0, ref chainGoo) || chainGoo?.Value == null)
+            if (!DA.GetData(0, ref combinationGoo) || combinationGoo?.Value == null)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Не задана корректная Combination");
                 return;
             }
 
             // 2) Вычисляем суммы параметров
-            var totals = chainGoo.Value.CalculateParameterTotals();
+            var totals = combinationGoo.Value.CalculateParameterTotals();
 
             // 3) Раскладываем словарь на два списка
             DA.SetDataList(0, totals.Keys);
